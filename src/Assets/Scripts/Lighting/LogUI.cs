@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LogUI : MonoBehaviour
+{
+	public Text field;
+	public static string message;
+
+	void Start()
+	{
+		field = GetComponent<UnityEngine.UI.Text>();
+	}
+
+	void Update()
+	{
+		field.text = message;
+	}
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class ScreenAspectScale : MonoBehaviour
+{
+    int lastHeight;
+    public float minScale;
+    public float factor;
+    #region Monobehaviour Functions
+    void Update()
+    {
+        if (lastHeight != Screen.height)
+        {
+            lastHeight = Screen.height;
+
+            float aspectRatio = (float)Screen.width / (float)Screen.height;
+
+            float scale = minScale;
+
+            if (aspectRatio > 1.0f)
+            {
+                scale = Mathf.Max(minScale, minScale * aspectRatio * factor);
+            }
+
+            this.transform.localScale = Vector3.one * (scale);
+        }
+    }
+    #endregion
+}

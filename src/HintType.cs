@@ -1,0 +1,6 @@
+public enum HintType {
+	None,
+	Swipe,
+	CollectByLook,
+	FloppyDrop,
+}

@@ -1,0 +1,3 @@
+internal interface ITriggerByExplosion {
+	void ExplosionTrigger(Cell cell);
+}

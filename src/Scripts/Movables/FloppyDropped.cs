@@ -1,0 +1,5 @@
+public class FloppyDropped : Movable, IHasParent
+{
+    public FloppyDropped(LevelController level) : base(level)
+    { }
+}

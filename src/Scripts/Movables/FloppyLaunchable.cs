@@ -1,0 +1,7 @@
+public class FloppyLaunchable : Movable, IHasParent, IPushableAllAxis, IPushable
+{
+    public FloppyLaunchable(LevelController level) : base(level)
+    {
+        explodeWhenHitByExplosion = true;
+    }
+}

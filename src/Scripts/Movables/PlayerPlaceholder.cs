@@ -1,0 +1,9 @@
+public class PlayerPlaceholder : Movable, ITriggerByExplosion
+{
+    public PlayerPlaceholder(LevelController level) : base(level) { }
+
+    public void ExplosionTrigger(Cell cell)
+    {
+        level.player.Kill(cell);
+    }
+}

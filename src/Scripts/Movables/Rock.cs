@@ -1,0 +1,4 @@
+public class Rock : Movable, ICanFall, ICanSlide, IRotateOnPush, IPushable, IHasParent
+{
+    public Rock(LevelController level) : base(level) { }
+}

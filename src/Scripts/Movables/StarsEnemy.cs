@@ -1,0 +1,9 @@
+public class StarsEnemy : Enemy, IExplosionProduceGems
+{
+    public StarsEnemy(LevelController level) : base(level) { }
+
+    public override void DidKilled()
+    {
+        level.stats.electrons++;
+    }
+}

@@ -1,0 +1,10 @@
+namespace EZCameraShake
+{
+	public enum ShakeState
+	{
+		FadingIn,
+		FadingOut,
+		Sustained,
+		Inactive
+	}
+}

@@ -1,0 +1,11 @@
+public enum WallKind {
+	Simple,
+	ComboRight,
+	ComboLeft,
+	ComboBottom,
+	ComboTop,
+	BreakRight,
+	BreakLeft,
+	BreakBottom,
+	BreakTop
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WinningStar : MonoBehaviour {
+	void Start () {
+	}
+}

@@ -1,0 +1,5 @@
+public enum WorkaroundType {
+	None,
+	DelayFirstFall,
+	SetDelayOnOccupy,
+}
