@@ -21,6 +21,10 @@ public static class Utils {
 		}
 	}
 
+	public static GameObject GetChild(this GameObject gameObject) {
+		return gameObject.transform.GetChild(0).gameObject;
+	}
+
 	public static void Shake(GameObject gameObject, ShakeInstance preset) {
 		var shaker = gameObject.GetComponent<Shaker>();
 		if(shaker == null) {

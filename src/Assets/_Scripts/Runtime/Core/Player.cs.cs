@@ -248,7 +248,10 @@ public class Player : MonoBehaviour
                 disableFloppyDrop = false;
 
                 if (absPosition == currentPosition && CanApplyMove(movement))
+                {
+                    AbandonOtherCells();
                     EnterCell(ref currentPosition);
+                }
 
                 absPosition = GetAbsolutePosition();
 
@@ -1038,7 +1041,7 @@ public class Player : MonoBehaviour
         return FixedLookAround.None;
     }
 
-    public bool CollectByLook(int[] input)
+    public bool CollectByLook(int[] input = null)
     {
         if (collectingByLook)
             return false;
@@ -1058,7 +1061,7 @@ public class Player : MonoBehaviour
         return false;
     }
 
-    public Cell GetCollectedCellByLook(int[] input)
+    public Cell GetCollectedCellByLook(int[] input = null)
     {
         if (!canLookAround || fixedLookAround == FixedLookAround.None)
             return null;

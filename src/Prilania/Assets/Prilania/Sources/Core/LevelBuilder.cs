@@ -290,7 +290,7 @@ public class LevelBuilder : ScriptableObject {
 				}
 				if (cell.isWall) {
 					if (cell.isDestructible && cell.gadget == 0) {
-						if (cell.wallKind == WallKind.Solid)
+						if (cell.wallKind == WallKind.Simple)
 							cell.gameObject = Object.Instantiate(prefabs.wall, level.transform);
 					} else {
 						if (cell.gadget == Gadget.RedLed) {

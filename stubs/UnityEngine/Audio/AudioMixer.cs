@@ -1,0 +1,15 @@
+// Stands in for Unity's UnityEngine.Audio.AudioMixer (engine stand-in): keeps the exposed parameters set on it.
+using System.Collections.Generic;
+
+namespace UnityEngine.Audio {
+	public class AudioMixer : Object {
+		readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
+
+		public bool SetFloat(string name, float value) {
+			parameters[name] = value;
+			return true;
+		}
+
+		public bool GetFloat(string name, out float value) => parameters.TryGetValue(name, out value);
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for Unity's UnityEngine.Debug (engine stand-in): the log goes to standard error.
+using System;
+
+namespace UnityEngine {
+	public static class Debug {
+		public static void Log(object message) => Console.Error.WriteLine(message);
+
+		public static void LogError(object message) => Console.Error.WriteLine(message);
+	}
+}
