@@ -24,7 +24,7 @@ public static class Program {
 		while ((line = Console.ReadLine()) != null) Run(line.Trim());
 	}
 
-	static void Run(string line) {
+	public static void Run(string line) {
 		if (line.Length == 0 || line.StartsWith("#")) return;
 		var a = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 		switch (a[0]) {
@@ -104,7 +104,7 @@ public static class Program {
 		}
 	}
 
-	static string Show() {
+	public static string Show() {
 		var sb = new StringBuilder();
 		sb.Append("scene ").Append(SceneManager.GetActiveScene().name).Append('\n');
 		var level = UnityEngine.Object.FindObjectOfType<LevelController>();
