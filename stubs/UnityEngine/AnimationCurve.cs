@@ -21,8 +21,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public int length => list.Count;
-
 		public float Evaluate(float time) {
 			if (list.Count == 0) return 0f;
 			if (time <= list[0].time) return list[0].value;

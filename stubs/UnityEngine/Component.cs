@@ -9,22 +9,11 @@ namespace UnityEngine {
 		public GameObject gameObject => go;
 		public Transform transform => go.tr;
 
-		public string tag {
-			get { return go.tag; }
-			set { go.tag = value; }
-		}
-
-		public bool CompareTag(string tag) => go.CompareTag(tag);
-
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(System.Type type) => go.GetComponent(type);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-		public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
 		public void GetComponentsInChildren<T>(List<T> results) => go.GetComponentsInChildren(results);
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => go.GetComponentsInChildren(includeInactive, results);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 
 		// Life-cycle hooks of the engine, for the built-in components that act on them.

@@ -1,4 +1,4 @@
-// Stands in for Unity's coroutines (engine stand-in): Coroutine, YieldInstruction, WaitForSeconds, WaitForSecondsRealtime.
+// Stands in for Unity's coroutines (engine stand-in): Coroutine, YieldInstruction, WaitForSeconds.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,37 +11,29 @@ namespace UnityEngine {
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class WaitForSecondsRealtime : YieldInstruction {
-		internal readonly float seconds;
-		public WaitForSecondsRealtime(float time) { seconds = time; }
-	}
-
 	public sealed class Coroutine : YieldInstruction {
 		const double Epsilon = 1e-5;
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator routine;
 		internal bool done;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		double scaledUntil = -1, realUntil = -1;
+		double scaledUntil = -1;
 		Coroutine waitFor;
 		int frame = -1;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
 			this.owner = owner;
-			this.routine = routine;
 			stack.Push(routine);
 		}
 
 		internal bool Ready =>
 			frame < Time.frameCount &&
 			(waitFor is null || waitFor.done) &&
-			(scaledUntil < 0 || Time.timeAsDouble + Epsilon >= scaledUntil) &&
-			(realUntil < 0 || Time.unscaledTimeAsDouble + Epsilon >= realUntil);
+			(scaledUntil < 0 || Time.timeAsDouble + Epsilon >= scaledUntil);
 
 		// Runs to the next yield; a yielded IEnumerator runs nested, to its end, before this one goes on.
 		internal void Run() {
 			frame = Time.frameCount;
-			scaledUntil = realUntil = -1;
+			scaledUntil = -1;
 			waitFor = null;
 			while (!done) {
 				var top = stack.Peek();
@@ -61,7 +53,6 @@ namespace UnityEngine {
 				}
 				var y = top.Current;
 				if (y is WaitForSeconds w) scaledUntil = Time.timeAsDouble + w.seconds;
-				else if (y is WaitForSecondsRealtime r) realUntil = Time.unscaledTimeAsDouble + r.seconds;
 				else if (y is Coroutine c) waitFor = c;
 				else if (y is IEnumerator nested) {
 					stack.Push(nested);

@@ -3,8 +3,6 @@ using System;
 
 namespace UnityEngine {
 	public static class Debug {
-		public static void Log(object message) => Console.Error.WriteLine(message);
-
 		public static void LogError(object message) => Console.Error.WriteLine(message);
 	}
 }

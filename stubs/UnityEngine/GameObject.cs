@@ -10,17 +10,11 @@ namespace UnityEngine {
 		bool active = true;
 		string tagName = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) {
 			this.name = name;
 			tr = new Transform { go = this };
 			components.Add(tr);
 			EngineHost.objects.Add(this);
-		}
-
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (var t in components) AddComponent(t);
 		}
 
 		// A copy of source's own state and transform, for Instantiate.
@@ -42,8 +36,6 @@ namespace UnityEngine {
 			get { return tagName; }
 			set { tagName = value; }
 		}
-
-		public bool CompareTag(string tag) => tagName == tag;
 
 		public void SetActive(bool value) {
 			if (active == value) return;

@@ -38,7 +38,7 @@ namespace UnityEngine {
 			for (int i = 0; i < 20; i++) names["joystick button " + i] = KeyCode.JoystickButton0 + i;
 		}
 
-		public static Vector3 mousePosition { get; set; }
+		public static Vector3 mousePosition { get; }
 
 		public static void SetKey(KeyCode key, bool held) {
 			if (held && Input.held.Add(key)) down.Add(key);
@@ -74,9 +74,7 @@ namespace UnityEngine {
 		public static bool GetKey(KeyCode key) => held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-		public static bool GetKey(string name) => GetKey(Key(name));
 		public static bool GetKeyDown(string name) => GetKeyDown(Key(name));
-		public static bool GetKeyUp(string name) => GetKeyUp(Key(name));
 
 		public static float GetAxisRaw(string axisName) {
 			var a = Axis(axisName);
@@ -84,10 +82,8 @@ namespace UnityEngine {
 		}
 
 		public static bool GetButton(string buttonName) => Axis(buttonName).Any(k => k.Any(held.Contains));
-		public static bool GetButtonDown(string buttonName) => Axis(buttonName).Any(k => k.Any(down.Contains));
 
 		public static int touchCount => current.Count;
 		public static Touch[] touches => current.ToArray();
-		public static Touch GetTouch(int index) => current[index];
 	}
 }

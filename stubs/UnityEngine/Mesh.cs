@@ -15,16 +15,11 @@ namespace UnityEngine {
 		}
 
 		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
-		public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
 		public int[] triangles { get { return (int[])tris.Clone(); } set { tris = (int[])value.Clone(); } }
 
 		// Unity reads it from the model; the host sets it on a placeholder mesh.
 		public int blendShapeCount { get; set; }
-
-		public void Clear() {
-			verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; tris = new int[0];
-		}
 
 		public void RecalculateNormals() {
 			var n = new Vector3[verts.Length];
@@ -46,10 +41,6 @@ namespace UnityEngine {
 				if (!sharedMesh) sharedMesh = new Mesh { owner = this };
 				else if (sharedMesh.owner != this) sharedMesh = new Mesh(sharedMesh) { owner = this };
 				return sharedMesh;
-			}
-			set {
-				sharedMesh = value;
-				if (value) value.owner = this;
 			}
 		}
 	}

@@ -19,14 +19,6 @@ namespace UnityEngine {
 			return c;
 		}
 
-		public void StopCoroutine(Coroutine routine) {
-			if (!(routine is null)) routine.done = true;
-		}
-
-		public void StopCoroutine(IEnumerator routine) {
-			foreach (var c in EngineHost.coroutines) if (ReferenceEquals(c.owner, this) && c.routine == routine) c.done = true;
-		}
-
 		public void StopAllCoroutines() {
 			foreach (var c in EngineHost.coroutines) if (ReferenceEquals(c.owner, this)) c.done = true;
 		}
@@ -60,8 +52,6 @@ namespace UnityEngine {
 				m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
 			return methods[name] = m;
 		}
-
-		internal static bool Has(object target, string name) => Find(target.GetType(), name) != null;
 
 		internal static object Send(object target, string name) {
 			var m = Find(target.GetType(), name);

@@ -2,7 +2,6 @@
 // loaded lazily and written on Save.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -41,22 +40,8 @@ namespace UnityEngine {
 			return sb.ToString();
 		}
 
-		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void DeleteKey(string key) { Values.Remove(key); }
-
-		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) ? v : defaultValue;
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-
-		public static int GetInt(string key, int defaultValue = 0) {
-			return Values.TryGetValue(key, out var v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i : defaultValue;
-		}
-		public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
-
-		public static float GetFloat(string key, float defaultValue = 0f) {
-			return Values.TryGetValue(key, out var v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
-		}
-		public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", CultureInfo.InvariantCulture); }
 
 		public static void Save() {
 			var lines = new List<string>();

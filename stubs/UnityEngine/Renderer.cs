@@ -4,7 +4,7 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		Material[] shared = new Material[0];
 
-		public bool enabled { get; set; } = true;
+		public bool enabled { get; } = true;
 		public bool isVisible => enabled && gameObject.activeInHierarchy;
 
 		public Material sharedMaterial {
@@ -13,11 +13,6 @@ namespace UnityEngine {
 				if (shared.Length == 0) shared = new Material[1];
 				shared[0] = value;
 			}
-		}
-
-		public Material[] sharedMaterials {
-			get { return (Material[])shared.Clone(); }
-			set { shared = (Material[])value.Clone(); }
 		}
 
 		// As Unity: reading gives this renderer its own copies of its materials.
@@ -29,7 +24,6 @@ namespace UnityEngine {
 					else if (shared[i].owner != this) shared[i] = new Material(shared[i]) { name = shared[i].name + " (Instance)", owner = this };
 				return (Material[])shared.Clone();
 			}
-			set { sharedMaterials = value; }
 		}
 
 		public Material material {
@@ -50,7 +44,5 @@ namespace UnityEngine {
 			if (index >= weights.Length) System.Array.Resize(ref weights, index + 1);
 			weights[index] = value;
 		}
-
-		public float GetBlendShapeWeight(int index) => index < weights.Length ? weights[index] : 0f;
 	}
 }

@@ -8,7 +8,7 @@ namespace UnityEngine {
 	public static class Resources {
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
-		public static string Folder { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
+		public static string Folder { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
 
 		public static T Load<T>(string path) where T : Object {
 			if (typeof(T) != typeof(Texture2D)) return null;

@@ -4,16 +4,10 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public class Shader : Object {
 		static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-		static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
 
 		public static int PropertyToID(string name) {
 			if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1;
 			return id;
-		}
-
-		public static Shader Find(string name) {
-			if (!shaders.TryGetValue(name, out var s)) shaders[name] = s = new Shader { name = name };
-			return s;
 		}
 	}
 }

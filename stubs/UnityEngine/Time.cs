@@ -1,13 +1,12 @@
 // Stands in for Unity's UnityEngine.Time (engine stand-in): the host's frames make the time.
 namespace UnityEngine {
 	public static class Time {
-		internal static double timeAsDouble, unscaledTimeAsDouble;
+		internal static double timeAsDouble;
 		static float delta, unscaledDelta, scale = 1f;
 		static int frames;
 
 		public static float time => (float)timeAsDouble;
 		public static float deltaTime => delta;
-		public static float unscaledTime => (float)unscaledTimeAsDouble;
 		public static float unscaledDeltaTime => unscaledDelta;
 		internal static int frameCount => frames;
 
@@ -21,11 +20,10 @@ namespace UnityEngine {
 			unscaledDelta = step;
 			delta = step * scale;
 			timeAsDouble += delta;
-			unscaledTimeAsDouble += step;
 		}
 
 		internal static void Reset() {
-			timeAsDouble = unscaledTimeAsDouble = 0;
+			timeAsDouble = 0;
 			delta = unscaledDelta = 0;
 			scale = 1f;
 			frames = 0;

@@ -34,11 +34,6 @@ namespace UnityEngine {
 			set { localRot = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles {
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 localEulerAngles {
 			get { return localRot.eulerAngles; }
 			set { localRot = Quaternion.Euler(value); }
@@ -61,7 +56,6 @@ namespace UnityEngine {
 
 		public Transform parent {
 			get { return parentTransform; }
-			set { SetParent(value, true); }
 		}
 
 		public void SetParent(Transform parent, bool worldPositionStays) {
@@ -82,16 +76,6 @@ namespace UnityEngine {
 		public int childCount => children.Count;
 
 		public Transform GetChild(int index) => children[index];
-
-		// A child by name, or a path of names ("a/b") down the hierarchy.
-		public Transform Find(string name) {
-			var t = this;
-			foreach (var part in name.Split('/')) {
-				t = t.children.Find(c => c.go.name == part);
-				if (t is null) return null;
-			}
-			return t;
-		}
 
 		// Hangs this under parent, keeping the local values.
 		internal void Attach(Transform parent) {

@@ -4,12 +4,11 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
 	public class Selectable : UIBehaviour {
-		public bool interactable { get; set; } = true;
 	}
 
 	public class Button : Selectable {
 		public class ButtonClickedEvent : UnityEvent { }
 
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 	}
 }
