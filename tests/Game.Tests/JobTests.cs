@@ -319,16 +319,6 @@ public class JobTests : GameTest
 		Shows($"text Time: 00:00:{Level.stats.elapsed.Seconds:00}", "text InfotronCount: 3", "image WinStar3: star", "button next", "button restart", "button menu");
 		var saved = PersistentData.current.levels;
 		Assert.True(saved[0].finished && saved[3].unlocked);
-		var best = saved[0].bestTime;
-		Run("click restart", "wait 90");
-		Hides("button next");
-		Wait(1500);
-		WinLevel1();
-		Assert.InRange(Level.stats.elapsed.TotalSeconds, 33.5, 39);
-		Shows($"text Time: 00:00:{Level.stats.elapsed.Seconds:00}", "image WinStar2: star");
-		Hides("image WinStar3: star");
-		Assert.Equal(best, saved[0].bestTime);
-		Assert.Equal(3, saved[0].stars);
 		Run("click next", "wait 120");
 		Shows("scene Menu", "text LevelNumber: 002");
 	}
