@@ -81,7 +81,7 @@ public static class Utils {
 		float t = 0;
 		float scale = 1 / duration;
 		var startLevel = audio.volume;
-		while(t < duration) {
+		while(t < 1) {
 			audio.volume = Mathf.Lerp(startLevel, targetLevel, t);
 			yield return null;
 			t += Time.deltaTime * scale;

@@ -30,6 +30,8 @@ public static class Program {
 		switch (a[0]) {
 			case "wait": Wait(int.Parse(a[1])); break;
 			case "hold":
+				var unknown = a[1].Split('+').FirstOrDefault(k => !keys.ContainsKey(k));
+				if (unknown != null) { Console.Error.WriteLine("unknown key: " + unknown); break; }
 				var held = a[1].Split('+').Select(k => keys[k]).ToArray();
 				foreach (var k in held) Input.SetKey(k, true);
 				Wait(int.Parse(a[2]));

@@ -123,14 +123,13 @@ public static class Scenes {
 	}
 
 	// The circuit-board background: one blank background (60 x 24 tiles 0) and a path table of 64 tiles where tile 0
-	// holds one straight path across it, three points short of its edges (a path to an edge runs on into the next
-	// tile, and on a blank background off the grid).
+	// holds one straight path across it, edge to edge (a trail runs on from tile to tile up to the grid's border).
 	static void Background() {
 		var go = Obj("Background", null, typeof(MeshRenderer));
 		var table = new byte[1 + 1 + 6 + 63];
 		table[0] = 1;
 		table[1] = 3;
-		byte[] points = { 26, 128, 128, 128, 230, 128 };
+		byte[] points = { 0, 128, 128, 128, 255, 128 };
 		Array.Copy(points, 0, table, 2, points.Length);
 		Add<LowPolyMesh2>(go, m => {
 			m.backgrounds = new[] { new TextAsset(new byte[60 * 24]) { name = "background" } };

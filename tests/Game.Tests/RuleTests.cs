@@ -298,7 +298,8 @@ public class RuleTests : GameTest
 		Assert.Equal(data.levels.Select(l => (l.unlocked, l.finished, l.bestTime, l.stars)), read.levels.Select(l => (l.unlocked, l.finished, l.bestTime, l.stars)));
 	}
 
-	// AudioFader: volumes written to the mixer in decibels, fades in unscaled time, AfterFading stopping the music
+	// AudioFader: volumes written to the mixer in decibels, fades in unscaled time, AfterFading stopping the music;
+	// a level's FadeVolume taking its duration in seconds
 	[Fact]
 	public void FadersWriteDecibelsAndFade()
 	{
@@ -319,6 +320,14 @@ public class RuleTests : GameTest
 		Assert.Equal(-80, Db("sfxVolume"), 2);
 		Run("click resume", "wait 70");
 		Assert.Equal(0, Db("sfxVolume"), 2);
+		var audio = Level.gameObject.AddComponent<AudioSource>();
+		audio.Play();
+		Level.FadeVolume(audio, 0, .5f);
+		Run("wait 24");
+		Assert.InRange(audio.volume, .1f, .5f);
+		Run("wait 20");
+		Assert.Equal(0, audio.volume);
+		Assert.False(audio.isPlaying);
 	}
 
 	static string Meet(float ax, float ay, float bx, float by, float cx, float cy, float dx, float dy)

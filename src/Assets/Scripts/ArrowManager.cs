@@ -10,6 +10,7 @@ public class ArrowManager : MonoBehaviour
 	private float duration;
 
 	private int lastHeight;
+	private int lastWidth;
 
 	private void Start()
 	{
@@ -23,9 +24,10 @@ public class ArrowManager : MonoBehaviour
 
 	private void Update()
 	{
-		if (Screen.height != lastHeight)
+		if (Screen.height != lastHeight || Screen.width != lastWidth)
 		{
 			lastHeight = Screen.height;
+			lastWidth = Screen.width;
 
 			CanvasGroup group = GetComponent<CanvasGroup>();
 			if (Screen.height > Screen.width)

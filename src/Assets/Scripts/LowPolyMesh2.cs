@@ -192,7 +192,7 @@ public class LowPolyMesh2 : MonoBehaviour
 			}
 
 			prevPath = MoveToNextTile(ref x, ref y, path.Last());
-		} while (prevPath != null);
+		} while (prevPath != null && x >= 0 && x < tiles.GetLength(0) && y >= 0 && y < tiles.GetLength(1));
 
 		if (output.Count > 2)
 			return output;

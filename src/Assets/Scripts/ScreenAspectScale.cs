@@ -4,14 +4,16 @@ using UnityEngine;
 public class ScreenAspectScale : MonoBehaviour
 {
     int lastHeight;
+    int lastWidth;
     public float minScale;
     public float factor;
     #region Monobehaviour Functions
     void Update()
     {
-        if (lastHeight != Screen.height)
+        if (lastHeight != Screen.height || lastWidth != Screen.width)
         {
             lastHeight = Screen.height;
+            lastWidth = Screen.width;
 
             float aspectRatio = (float)Screen.width / (float)Screen.height;
 

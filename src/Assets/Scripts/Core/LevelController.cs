@@ -413,7 +413,7 @@ public class LevelController : MonoBehaviour
 						}
 				}
 
-				if (y > 1)
+				if (y > 0)
 				{
 					var another = this[x, y - 1];
 					if (cell.isWall && cell.wallKind == WallKind.BreakTop && another.isWall && another.wallKind == WallKind.BreakBottom)
@@ -436,10 +436,10 @@ public class LevelController : MonoBehaviour
 						}
 				}
 
-				if (x > 1)
+				if (x > 0)
 				{
 					var another = this[x - 1, y];
-					if (x > 1 && cell.isWall && cell.wallKind == WallKind.ComboRight)
+					if (x > 0 && cell.isWall && cell.wallKind == WallKind.ComboRight)
 						if (!another.isWall || another.wallKind != WallKind.ComboLeft)
 						{
 							cell.wallKind = WallKind.BreakRight;

@@ -9,6 +9,7 @@ public class LedLightAnimation : MonoBehaviour {
 	[HideInInspector] public Renderer render;
 
 	private Light lt;
+	private bool lit;
 
 	void Awake() {
 		lt = GetComponentInChildren<Light>();
@@ -31,6 +32,7 @@ public class LedLightAnimation : MonoBehaviour {
 			if (level.isLimitedLight && isVisible && level.activeLedLights > 0) isVisible = false;
 			if (isVisible) {
 				level.activeLedLights++;
+				lit = true;
 				lt.gameObject.SetActive(true);
 				float time = 0;
 				while (time < curveDuration) {
@@ -43,8 +45,16 @@ public class LedLightAnimation : MonoBehaviour {
 				}
 				lt.gameObject.SetActive(false);
 				level.activeLedLights--;
+				lit = false;
 			}
 			yield return new WaitForSeconds(interval);
+		}
+	}
+
+	void OnDisable() {
+		if (lit) {
+			lit = false;
+			level.activeLedLights--;
 		}
 	}
 }
