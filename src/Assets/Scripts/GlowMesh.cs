@@ -37,8 +37,7 @@ public class GlowMesh : MonoBehaviour
 		Vector2[] uvs = new Vector2[verts.Length];
 		int[] tris = new int[2 * 3 * 5];
 
-		float one = 1f;
-		float third = one / 3;
+		float third = 1f / 3;
 
 		int idx = 0;
 		int tidx = 0;

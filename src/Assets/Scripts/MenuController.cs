@@ -314,9 +314,8 @@ public class MenuController : MonoBehaviour, ITouchable
 
 						EnableInput(false);
 
-						int dircopy = dir;
 						float speed = 20 * (doubleClick ? scrollSpeedFactor : 1);
-						StartCoroutine(AnimateScroll(dircopy, 0, speed));
+						StartCoroutine(AnimateScroll(dir, 0, speed));
 					}
 					return;
 				}
@@ -446,7 +445,7 @@ public class MenuController : MonoBehaviour, ITouchable
 		}
 
 
-		targetSmoothStage = Mathf.Clamp(stageOnStart - (delta.x), -1, +1);
+		targetSmoothStage = Mathf.Clamp(stageOnStart - delta.x, -1, +1);
 	}
 
 	Vector2 velocity;

@@ -15,7 +15,7 @@ public class ScreenAspectScale : MonoBehaviour
             lastHeight = Screen.height;
             lastWidth = Screen.width;
 
-            float aspectRatio = (float)Screen.width / (float)Screen.height;
+            float aspectRatio = (float)Screen.width / Screen.height;
 
             float scale = minScale;
 
@@ -24,7 +24,7 @@ public class ScreenAspectScale : MonoBehaviour
                 scale = Mathf.Max(minScale, minScale * aspectRatio * factor);
             }
 
-            this.transform.localScale = Vector3.one * (scale);
+            this.transform.localScale = Vector3.one * scale;
         }
     }
     #endregion

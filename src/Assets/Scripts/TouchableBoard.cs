@@ -31,7 +31,7 @@ public class TouchableBoard : MonoBehaviour, ITouchable
 	// Use this for initialization
 	void Start()
 	{
-		tr = base.transform;
+		tr = transform;
 
 		glowDuration = glowCurve.keys[glowCurve.keys.Length - 1].time;
 
@@ -95,8 +95,8 @@ public class TouchableBoard : MonoBehaviour, ITouchable
 
 	public void TouchDrag(Vector2 pos, Vector2 delta)
 	{
-		targetRotation.x = (delta.y) * sensitivity;
-		targetRotation.y = ((0.5f - pos.x)) * sensitivity;
+		targetRotation.x = delta.y * sensitivity;
+		targetRotation.y = (0.5f - pos.x) * sensitivity;
 	}
 
 	public void RandomizeRotation()

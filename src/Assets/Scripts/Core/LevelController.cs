@@ -216,7 +216,7 @@ public class LevelController : MonoBehaviour
 				}
 				time += Time.deltaTime * 2;
 				if (time > duration)
-					time = time - (int)((time / duration)) * duration;
+					time = time - (int)(time / duration) * duration;
 				for (int i = 0; i < lights.Length; i++)
 				{
 					var light = lights[i];
@@ -439,7 +439,7 @@ public class LevelController : MonoBehaviour
 				if (x > 0)
 				{
 					var another = this[x - 1, y];
-					if (x > 0 && cell.isWall && cell.wallKind == WallKind.ComboRight)
+					if (cell.isWall && cell.wallKind == WallKind.ComboRight)
 						if (!another.isWall || another.wallKind != WallKind.ComboLeft)
 						{
 							cell.wallKind = WallKind.BreakRight;

@@ -8,7 +8,7 @@ public class LogUI : MonoBehaviour
 
 	void Start()
 	{
-		field = GetComponent<UnityEngine.UI.Text>();
+		field = GetComponent<Text>();
 	}
 
 	void Update()

@@ -259,8 +259,7 @@ public class Player : MonoBehaviour
                 {
                     if (absPosition[a] != currentPosition[a])
                     {
-                        float 
-                            s = Mathf.Sign(absPosition[a] - currentPosition[a]);
+                        float s = Mathf.Sign(absPosition[a] - currentPosition[a]);
                         currentPosition[a] += s * speedFactor * speed * Time.deltaTime;
                         var s2 = Mathf.Sign(absPosition[a] - currentPosition[a]);
                         if (s2 != s)
@@ -621,7 +620,7 @@ public class Player : MonoBehaviour
         inputOverride = null;
         speedFactor = 1f;
 
-        int fallAgain = pushed.TryFall();
+        pushed.TryFall();
 
         lastPushTime = Time.time;
 
@@ -1173,8 +1172,8 @@ public class Player : MonoBehaviour
                 float scale = exitScaleCurve.Evaluate(t);
 
                 scaleTransform.localScale = Vector3.one * scale;
-                scaleTransform.transform.localRotation = Utils.Slerp360(-1, 1 - scale, 0.75f, 0.15f, 1);
-                scaleTransform.transform.localPosition = (dir * ((1 - scale) * 0.4f));
+                scaleTransform.localRotation = Utils.Slerp360(-1, 1 - scale, 0.75f, 0.15f, 1);
+                scaleTransform.localPosition = dir * ((1 - scale) * 0.4f);
 
                 yield return null;
 

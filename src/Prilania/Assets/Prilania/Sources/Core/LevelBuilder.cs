@@ -216,7 +216,7 @@ public class LevelBuilder : ScriptableObject {
 
 		// Enable all the workarounds
 		for (int i = 0; i < level.data.workarounds.Length; i++) {
-			var @work = level.data.workarounds[i];
+			var work = level.data.workarounds[i];
 			var cell = level[work.x, level.grid.GetUpperBound(1) - work.y];
 			if (work.type == WorkaroundType.DelayFirstFall) {
 				cell.movable.delayFirstFall = true;
@@ -289,7 +289,7 @@ public class LevelBuilder : ScriptableObject {
 					}
 				}
 				if (cell.isWall) {
-					if (cell.isDestructible && cell.gadget == 0) {
+					if (cell.isDestructible && cell.gadget == Gadget.None) {
 						if (cell.wallKind == WallKind.Simple)
 							cell.gameObject = Object.Instantiate(prefabs.wall, level.transform);
 					} else {
@@ -312,7 +312,7 @@ public class LevelBuilder : ScriptableObject {
 						}
 
 						if (cell.gadget == Gadget.RedLed || cell.gadget == Gadget.BlueLed || cell.gadget == Gadget.GreenLed) {
-							var led = cell.gameObject.GetComponentInChildren<LedLightAnimation>().level = level;
+							cell.gameObject.GetComponentInChildren<LedLightAnimation>().level = level;
 						}
 
 					}
@@ -353,12 +353,8 @@ public class LevelBuilder : ScriptableObject {
 				Random.Range(0, level.width) * level.gridSpacing,
 				Random.Range(0, level.height) * level.gridSpacing,
 				Random.Range(0, 10) * level.gridSpacing + zScale / 2); // +scale/2: Na zaciatku tie posunute hlavne, aby netrcali k palete.
-			var scale = stone.transform.localScale;
-			scale = new Vector3(Random.Range(1, 3), Random.Range(1, 5), zScale);
-			stone.transform.localScale = scale;
-			var angles = stone.transform.localEulerAngles;
-			angles = new Vector3(Random.Range(-15, 15), Random.Range(-15, 15), Random.Range(-15, 15));
-			stone.transform.localEulerAngles = angles;
+			stone.transform.localScale = new Vector3(Random.Range(1, 3), Random.Range(1, 5), zScale);
+			stone.transform.localEulerAngles = new Vector3(Random.Range(-15, 15), Random.Range(-15, 15), Random.Range(-15, 15));
 		}
 	}
 
