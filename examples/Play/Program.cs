@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-// The Unity player's part: loads the menu, then plays the commands read from standard input (HOST.md).
+// The Unity player's part: loads the menu, then plays the commands read from standard input (the README lists them).
 public static class Program {
 	const float Frame = 1f / 60;
 
@@ -125,7 +125,7 @@ public static class Program {
 		return sb.ToString();
 	}
 
-	// LEVELS.md's legend; a movable wins over its terrain.
+	// One character a cell; a movable wins over its terrain.
 	static char CellChar(Cell c) {
 		switch (c.movable) {
 			case PlayerPlaceholder _: return 'M';

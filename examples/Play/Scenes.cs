@@ -456,7 +456,7 @@ public static class Scenes {
 		return go;
 	}
 
-	// ---- the levels (LEVELS.md) ----
+	// ---- the levels ----
 	static LevelData Level(string name, string path, int needed, float best, bool freezeZonks, Hint hint, GravityPort[] ports, params Workaround[] works) {
 		var d = ScriptableObject.CreateInstance<LevelData>();
 		d.name = name;

@@ -57,7 +57,7 @@ public abstract class GameTest : IDisposable
 	// The screen as `show` prints it, a line each.
 	protected static string[] Screen => Program.Show().Split('\n');
 
-	// The level's row y counted from the top, as LEVELS.md's maps give it.
+	// The level's row y counted from the top, as `show` prints it.
 	protected static string Row(int y) => Screen[1 + y];
 
 	protected static LevelController Level => UnityEngine.Object.FindObjectOfType<LevelController>();

@@ -18,7 +18,7 @@ public class JobTests : GameTest
 	static void WinLevel4() { Port("left", 3); Port("down"); Go("right", 3); Port("up"); Go("right", 2); Wait(200); }
 
 	[Fact]
-	public void J01_MenuOpensOnFirstUnfinishedLevel()
+	public void MenuOpensOnFirstUnfinishedLevel()
 	{
 		Shows("text LevelNumber: 001", "text LevelName: BASICS", "text Timer: --:--:--");
 		Hides("image Star1: star", "image LockPanel: lock");
@@ -35,7 +35,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J02_BrowseWithKeysAndSwipesLockedLevelCannotBePlayed()
+	public void BrowseWithKeysAndSwipesLockedLevelCannotBePlayed()
 	{
 		Run("hold right 1", "wait 60");
 		Shows("text LevelNumber: 002", "text LevelName: ENEMIES");
@@ -51,7 +51,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J03_MusicAndSoundButtonsAreSavedForTheNextRun()
+	public void MusicAndSoundButtonsAreSavedForTheNextRun()
 	{
 		Run("click music", "click sfx", "wait 60");
 		Shows("image musicIcon: musicOff", "image sfxIcon: speakerOff");
@@ -66,7 +66,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J04_PlayOpensTheChosenLevel()
+	public void PlayOpensTheChosenLevel()
 	{
 		Run("hold enter 1", "wait 5");
 		Shows("scene Menu");
@@ -80,7 +80,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J05_MurphyMovesDigsAndStopsAtWalls()
+	public void MurphyMovesDigsAndStopsAtWalls()
 	{
 		Play(1);
 		Go("right", 1);
@@ -97,7 +97,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J06_EatInfotronsAndRedDisks()
+	public void EatInfotronsAndRedDisks()
 	{
 		Play(1);
 		Go("right", 2);
@@ -115,7 +115,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J07_ZonksAndInfotronsFallRollAndKill()
+	public void ZonksAndInfotronsFallRollAndKill()
 	{
 		Play(1);
 		Wait(60);
@@ -136,7 +136,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J08_PushZonksAndDisks()
+	public void PushZonksAndDisks()
 	{
 		Play(1);
 		Go("right", 5);
@@ -157,7 +157,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J09_EnemiesFollowWallsKillAndDie()
+	public void EnemiesFollowWallsKillAndDie()
 	{
 		Play(2);
 		var seen = Enumerable.Range(0, 20).Select(i => { Wait(15); return string.Join("", new[] { 1, 2, 3 }.Select(r => Row(r).Substring(9, 9))); }).ToList();
@@ -173,7 +173,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J10_ExplosionsChainAndBreakChips()
+	public void ExplosionsChainAndBreakChips()
 	{
 		Play(2);
 		Go("right", 4);
@@ -203,7 +203,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J11_RedDiskTicksOrangeDiskLandsTerminalDetonates()
+	public void RedDiskTicksOrangeDiskLandsTerminalDetonates()
 	{
 		Play(2);
 		Go("right", 2);
@@ -233,7 +233,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J12_PortsLetMurphyThroughTheirWayOnly()
+	public void PortsLetMurphyThroughTheirWayOnly()
 	{
 		Play(3);
 		Port("right", 2);
@@ -268,7 +268,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J13_LookAroundTakesWithoutMoving()
+	public void LookAroundTakesWithoutMoving()
 	{
 		Play(2);
 		Go("right", 1);
@@ -288,7 +288,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J14_SparkingBugGroundKills()
+	public void SparkingBugGroundKills()
 	{
 		Play(2);
 		Go("right", 5);
@@ -303,7 +303,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J15_ExitOpensOnEnoughInfotronsAndWins()
+	public void ExitOpensOnEnoughInfotronsAndWins()
 	{
 		Play(2);
 		Go("down", 2);
@@ -324,7 +324,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J16_DeathShowsGameOverWithRestartAndMenu()
+	public void DeathShowsGameOverWithRestartAndMenu()
 	{
 		Play(2);
 		Go("right", 2);
@@ -343,7 +343,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J17_PauseStopsTimeAndResumesRestartsOrExits()
+	public void PauseStopsTimeAndResumesRestartsOrExits()
 	{
 		Play(1);
 		Run("hold escape 1", "wait 30");
@@ -362,7 +362,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J18_HintsShowOnTheirCell()
+	public void HintsShowOnTheirCell()
 	{
 		Play(2);
 		Go("down", 1);
@@ -376,7 +376,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J19_EffectsRunWithoutErrors()
+	public void EffectsRunWithoutErrors()
 	{
 		var errors = new StringWriter();
 		var old = Console.Error;
@@ -401,7 +401,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J20_ProgressPersistsBetweenRuns()
+	public void ProgressPersistsBetweenRuns()
 	{
 		Play(1);
 		WinLevel1();

@@ -18,7 +18,7 @@ public class RuleTests : GameTest
 		Kind(c, false, true, false, false);
 	}
 
-	// LevelBuilder: every colour of LEVELS.md's legend gives its cell
+	// LevelBuilder: every colour of the level images gives its cell
 	[Fact]
 	public void BuilderTurnsEachColourIntoItsCell()
 	{
